@@ -16,7 +16,7 @@ namespace IntraWeb.IWP
 		/// <summary>
 		/// The requested document we're serving
 		/// </summary>
-		protected readonly Base mDoc;
+		protected readonly Docs.Base mDoc;
 		/// <summary>
 		/// The URL of the requested document
 		/// </summary>
@@ -136,7 +136,7 @@ namespace IntraWeb.IWP
 			mURL = aURL;
 			Request = aRequest;
 
-			mDoc = Base.Find(mURL.PathRoot, mURL.PathName, true);
+			mDoc = Docs.Base.Find(mURL.PathRoot, mURL.PathName, true);
 			if (mDoc == null)
 			{
 				throw new Exception("Specified source document not found.");

@@ -29,7 +29,7 @@ namespace IntraWeb.IWP
 			// config, and Description may stay null.
 			string indexPathname = Path.Combine(mURL.Path, "index.html");
 			Document doc = null;
-			if (Base.Exists(indexPathname))
+			if (Docs.Base.Exists(indexPathname))
 			{
 				doc = new Document(URL.FromPathName(aURL.PathRoot, indexPathname), null);
 			}

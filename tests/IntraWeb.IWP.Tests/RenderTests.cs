@@ -1,0 +1,43 @@
+using System;
+using Xunit;
+
+namespace IntraWeb.IWP.Tests
+{
+    public class RenderTests
+    {
+        [Fact]
+        public void HtmlPageRendersInsideItsTemplate()
+        {
+            using (var site = new TestSite())
+            {
+                site.WriteDir("", "", "$Author", "Ann")
+                    .WritePage("Template#Main.html", "{%doc.Title%} - Site", "", "<h1>{%doc.Title%}</h1>{%doc.Body%}<i>{%data.$PubDate%} by {%data.$Author%}</i>")
+                    .WritePage("page.html", "Hello", "<!-- {%head.template name=Main%} --><!-- {%head.data $PubDate=2026-01-05%} -->", "<p>First words.</p>");
+                var html = site.Get("~/page.html");
+                Assert.Contains("<h1>Hello</h1><p>First words.</p><i>2026-01-05 by Ann</i>", html);
+                Assert.Contains("<title>Hello - Site</title>", html);
+            }
+        }
+    
+        [Fact]
+        public void IwpPageRendersItsPartsInsideTheFolderTemplate()
+        {
+            using (var site = new TestSite())
+            {
+                site.WriteDir("docs", "<Template>Main</Template>")
+                    .WritePage("Template#Main.html", "{%doc.Title%}", "", "<div>{%doc.Body%}</div>")
+                    .Write("docs/guide#.iwp", "<IWS><Version>1</Version><IwpDoc><Title>Guide</Title></IwpDoc><Items>"
+                        + "<Content><Text>Some bold{strong} words, see link{Home|/index.html}</Text></Content>"
+                        + "<SectionHeader><Title>Steps</Title></SectionHeader>"
+                        + "<List><Items><string>one</string><string>italic{two}</string></Items><Ordered>true</Ordered></List>"
+                        + "<Image><AlternateText>x</AlternateText><HorizontalAlignment>Center</HorizontalAlignment><Source>a.png</Source></Image>"
+                        + "</Items></IWS>");
+                var html = site.Get("~/docs/guide.html");
+                Assert.Contains("<title>Guide</title>", html);
+                Assert.Contains("<div><p>Some <b>strong</b> words, see <a href=\"/index.html\">Home</a></p><h3>Steps</h3>"
+                    + "<ol><li>one</li><li><i>two</i></li></ol>"
+                    + "<p><img src=\"a.png\" alt=\"x\" style=\"display: block; margin: auto;\"></p></div>", html);
+            }
+        }
+    }
+}
