@@ -107,7 +107,7 @@ namespace IntraWeb.IWP
 			{
 				result = reg.GetValue("Content Type") as string;
 			}
-			return result ?? @" 'application/octet-stream'";
+			return result ?? "application/octet-stream";
 		}
 	}
 }

@@ -1,4 +1,5 @@
-using System;
+using System.IO;
+using System.Web.Mvc;
 using Xunit;
 
 namespace IntraWeb.IWP.Tests
@@ -37,6 +38,20 @@ namespace IntraWeb.IWP.Tests
                 Assert.Contains("<div><p>Some <b>strong</b> words, see <a href=\"/index.html\">Home</a></p><h3>Steps</h3>"
                     + "<ol><li>one</li><li><i>two</i></li></ol>"
                     + "<p><img src=\"a.png\" alt=\"x\" style=\"display: block; margin: auto;\"></p></div>", html);
+            }
+        }
+    
+        [Fact]
+        public void PlainFilesOldUrlsAndUnknownPaths()
+        {
+            using (var site = new TestSite())
+            {
+                site.Write("style.css", "p {}").WritePage("news/a.html", "A", "", "");
+                var file = (FilePathResult)site.Render("~/style.css");
+                Assert.Equal(Path.Combine(site.Root, "style.css"), file.FileName);
+                Assert.Equal("application/octet-stream", file.ContentType);
+                Assert.EndsWith("/news/a.html", ((RedirectResult)site.Render("~/news/!/news/a.html")).Url);
+                Assert.Null(site.Render("~/missing.html"));
             }
         }
     }
