@@ -145,7 +145,7 @@ namespace IntraWeb.IWP
 			int minIdx = Math.Min(StartAt ?? 0, sortedDocs.Count);
 			if (minIdx > 0)
 			{
-				sortedDocs.RemoveRange(0, minIdx - 1);
+				sortedDocs.RemoveRange(0, minIdx);
 			}
 			// Max Count
 			int maxIdx = Math.Min(MaxCount ?? int.MaxValue, sortedDocs.Count);
@@ -281,12 +281,13 @@ namespace IntraWeb.IWP
 		// Post processing sort
 		private List<KeyValuePair<string, Document>> Sort(List<KeyValuePair<string, Document>> aItems)
 		{
-			// With no SortOrder, only an explicit doc, file or dir Method sorts ascending. Any
-			// other Method, including null, keeps the list in enumeration order.
+			// With no SortOrder, the doc, file and dir methods sort ascending, and a null Method is
+			// doc. Any other Method keeps the list in enumeration order.
 			string sortOrder = SortOrder;
+			string method = Method ?? "doc";
 			if (string.IsNullOrEmpty(sortOrder) )
 			{
-				if (Method == "doc" || Method == "file" || Method == "dir")
+				if (method == "doc" || method == "file" || method == "dir")
 				{
 					sortOrder = "asc";
 				}
