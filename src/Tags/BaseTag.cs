@@ -244,7 +244,7 @@ namespace IntraWeb.IWP.Tags
       if (pi == null)
         throw new Exception(aName + " property not found in CheckParamNotEmpty for " + GetType().Name + " class.");
       object v = pi.GetValue(this, null);
-      if (String.IsNullOrWhiteSpace(aName))
+      if (String.IsNullOrWhiteSpace(v as string))
         throw new Exception("Required parameter " + aName + " is empty or null.");
     }
   } // End of BaseTag class
@@ -522,7 +522,7 @@ namespace IntraWeb.IWP.Tags.Doc
       else
       {
         string absurl = PathFinder.Combine(base.Doc.URL.Path, Src);
-        IntraWeb.IWP.URL docurl = IntraWeb.IWP.URL.FromURL(base.Doc.URL.PathRoot, absurl);
+        IntraWeb.IWP.URL docurl = IntraWeb.IWP.URL.FromPathName(base.Doc.URL.PathRoot, absurl);
         mDoc = base.Doc.NewChildDoc(docurl.PathName);
       }
     }
