@@ -120,8 +120,8 @@ namespace IntraWeb.IWP
 				feed.Copyright = new TextSyndicationContent(Copyright);
 			}
 
-			// new Uri needs an absolute LocalURL; a relative one throws UriFormatException.
-			SyndicationLink link = new SyndicationLink(new Uri(aURL.LocalURL));
+			// Links are relative to the feed's own address.
+			SyndicationLink link = new SyndicationLink(new Uri(aURL.LocalURL, UriKind.Relative));
 			link.RelationshipType = "self";
 			link.MediaType = "text/html";
 			link.Title = Title;
@@ -146,7 +146,7 @@ namespace IntraWeb.IWP
 				//   Header Fields
 				SyndicationItem item = new SyndicationItem();
 				item.Id = URL.ToURL(aURL.PathRoot, doc.URL.PathName);
-				item.Links.Add(new SyndicationLink(new Uri(item.Id)));
+				item.Links.Add(new SyndicationLink(new Uri(item.Id, UriKind.Relative)));
 				item.Title = new TextSyndicationContent(doc.Title);
 				item.Content = new TextSyndicationContent(doc.Summary, TextSyndicationContentKind.Plaintext);
 				//   Size & Date Fields

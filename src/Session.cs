@@ -48,7 +48,7 @@ namespace IntraWeb.IWP
       {
         var feed = new Feed(aDirCfg, aURL);
         aWriter.WriteLine(@"<link href=""atom.xml"" type=""application/atom+xml"" rel=""alternate"" title=""" + feed.Title + @" [Atom]"">");
-        aWriter.WriteLine(@"<link href=""RSS.xml"" type=""application/atom+xml"" rel=""alternate"" title=""" + feed.Title + @" [RSS]"">");
+        aWriter.WriteLine(@"<link href=""RSS.xml"" type=""application/rss+xml"" rel=""alternate"" title=""" + feed.Title + @" [RSS]"">");
       }
     }
 
