@@ -341,9 +341,8 @@ namespace IntraWeb.IWP.Docs
 
         public override TextReader GetBody()
         {
-            // Returns the raw transform file, not the extracted mBody; the caller must dispose the
-            // reader.
-            return File.OpenText(mTransformPN);
+            // Returns the body extracted from the transform file.
+            return new StringReader(mBody.ToString());
         }
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Web.Mvc;
 using Xunit;
@@ -52,6 +53,21 @@ namespace IntraWeb.IWP.Tests
                 Assert.Equal("application/octet-stream", file.ContentType);
                 Assert.EndsWith("/news/a.html", ((RedirectResult)site.Render("~/news/!/news/a.html")).Url);
                 Assert.Null(site.Render("~/missing.html"));
+            }
+        }
+    
+        [Fact]
+        public void XmlDataPageRendersThroughItsTransform()
+        {
+            using (var site = new TestSite())
+            {
+                site.WritePage("Transform#Person.html", "Person", "", "<h1>{%doc.Title%}</h1><p>{%data.name%} is {%data.role%}</p>")
+                    .Write("people/ann#.xml", "<Person><IWS.Title>Ann Smith</IWS.Title><Name>Ann</Name><Role>Editor</Role></Person>")
+                    .Write("people/bob#.xml", "<Robot><Name>Bob</Name></Robot>");
+                var html = site.Get("~/people/ann.html");
+                Assert.Contains("<body>\n<h1>Ann Smith</h1><p>Ann is Editor</p></body>", html);
+                Assert.Equal(html.IndexOf("<html>"), html.LastIndexOf("<html>"));
+                Assert.Equal("No transform found for Robot", Assert.Throws<Exception>(() => site.Render("~/people/bob.html")).Message);
             }
         }
     }
