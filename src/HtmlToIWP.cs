@@ -97,10 +97,7 @@ namespace IntraWeb.IWP
 				// instead, so nested markup becomes plain text.
 				if (aTextOnly || !TagToContent(buff, iTag))
 				{
-					foreach (BaseTag iChild in iTag.Children)
-					{
-						buff.Append(ChildrenToString(iChild, aTextOnly));
-					}
+					buff.Append(ChildrenToString(iTag, aTextOnly));
 				}
 			}
 			return ProcessText(buff.ToString());
