@@ -14,8 +14,8 @@ namespace IntraWeb.IWP.Tests
             {
                 site.WriteDir("", "", "$Author", "Ann")
                     .WritePage("Template#Main.html", "{%doc.Title%} - Site", "", "<h1>{%doc.Title%}</h1>{%doc.Body%}<i>{%data.$PubDate%} by {%data.$Author%}</i>")
-                    .WritePage("page.html", "Hello", "<!-- {%head.template name=Main%} --><!-- {%head.data $PubDate=2026-01-05%} -->", "<p>First words.</p>");
-                var html = site.Get("~/page.html");
+                    .WritePage("docs/page.html", "Hello", "<!-- {%head.template name=Main%} --><!-- {%head.data $PubDate=2026-01-05%} -->", "<p>First words.</p>");
+                var html = site.Get("~/docs/page.html");
                 Assert.Contains("<h1>Hello</h1><p>First words.</p><i>2026-01-05 by Ann</i>", html);
                 Assert.Contains("<title>Hello - Site</title>", html);
             }
@@ -68,6 +68,16 @@ namespace IntraWeb.IWP.Tests
                 Assert.Contains("<body>\n<h1>Ann Smith</h1><p>Ann is Editor</p></body>", html);
                 Assert.Equal(html.IndexOf("<html>"), html.LastIndexOf("<html>"));
                 Assert.Equal("No transform found for Robot", Assert.Throws<Exception>(() => site.Render("~/people/bob.html")).Message);
+            }
+        }
+    
+        [Fact]
+        public void ConfigFilesAndPathsOutsideTheRootAreNeverServed()
+        {
+            using (var site = new TestSite())
+            {
+                Assert.Equal("Invalid URL", Assert.Throws<Exception>(() => site.Render("~/Site#.cfg")).Message);
+                Assert.Equal("Invalid URL", Assert.Throws<Exception>(() => site.Render("~/../outside.html")).Message);
             }
         }
     }
