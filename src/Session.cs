@@ -118,8 +118,8 @@ namespace IntraWeb.IWP
     }
 
     /// <summary>
-    /// Checks are made in order: a legacy "!" URL redirect, a page, a plain file, the feeds, and
-    /// then a folder. A folder requested without a trailing slash is redirected with a slash added
+    /// Checks are made in order: a legacy "!" URL redirect, a folder, a page, a plain file, and then
+    /// the feeds. A folder requested without a trailing slash is redirected with a slash added
     /// and its query string kept, so relative links resolve inside it. Null means nothing matched.
     /// </summary>
     public ActionResult Render(HttpRequestBase aRequest)
@@ -128,6 +128,13 @@ namespace IntraWeb.IWP
       int i = url.LocalURL.IndexOf("!");
       if (i >= 0)       // Old iO URL
         return new RedirectResult("~/" + url.LocalURL.Substring(i + 1));
+      else if (url.LocalURL != "" && !url.LocalURL.EndsWith("/") && Directory.Exists(Root + url.LocalURL))
+      {
+        string s = "~" + url.LocalURL + "/";
+        if (aRequest.QueryString.Count > 0)
+          s += "?" + aRequest.QueryString;
+        return new RedirectResult(s);
+      }
       else if (Docs.Base.Exists(url.PathName))
         return RenderIWP(url, aRequest);
       else if (File.Exists(url.PathName))
@@ -136,13 +143,6 @@ namespace IntraWeb.IWP
         return RenderFeed(url, true);
       else if (url.FileName == "rss.xml")
         return RenderFeed(url, false);
-      else if (!url.PathName.EndsWith("\\") && Directory.Exists(url.PathName))
-      {
-        string s = "~" + url.LocalURL + "/";
-        if (aRequest.QueryString.Count > 0)
-          s += "?" + aRequest.QueryString;
-        return new RedirectResult(s);
-      }
 
       return null;
     }

@@ -57,6 +57,17 @@ namespace IntraWeb.IWP.Tests
         }
     
         [Fact]
+        public void FolderWithoutTrailingSlashIsRedirectedWithItsQuery()
+        {
+            using (var site = new TestSite())
+            {
+                site.WritePage("news/index.html", "News", "", "");
+                Assert.Equal("~/news/", ((RedirectResult)site.Render("~/news")).Url);
+                Assert.Equal("~/news/?StartAt=2", ((RedirectResult)site.Render("~/news", "StartAt=2")).Url);
+            }
+        }
+    
+        [Fact]
         public void XmlDataPageRendersThroughItsTransform()
         {
             using (var site = new TestSite())
