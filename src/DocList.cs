@@ -271,7 +271,7 @@ namespace IntraWeb.IWP
 						break;
 					}
 					files.Insert(0, pathname);
-					aPath = Directory.GetParent(aPath).FullName;
+					aPath = Directory.GetParent(Path.GetDirectoryName(pathname)).FullName;
 				}
 			}
 

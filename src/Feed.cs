@@ -70,9 +70,9 @@ namespace IntraWeb.IWP
 			{
 				Copyright = doc.GetDataItem("$Copyright");
 			}
-			else if (aDirCfg.Data.ContainsKey("$Copyright"))
+			else if (aDirCfg.Data.ContainsKey("$copyright"))
 			{
-				Copyright = aDirCfg.Data["$Copyright"];
+				Copyright = aDirCfg.Data["$copyright"];
 			}
 		}
 
@@ -151,9 +151,13 @@ namespace IntraWeb.IWP
 				item.Content = new TextSyndicationContent(doc.Summary, TextSyndicationContentKind.Plaintext);
 				//   Size & Date Fields
 				string pubDate = doc.GetDataItem("$PubDate");
-				// Every listed page needs $PubDate as yyyy-MM-dd. A missing or differently
-				// formatted value throws and aborts the whole feed.
-				item.PublishDate = new DateTimeOffset(DateTime.ParseExact(pubDate, "yyyy-MM-dd", null));
+				// A listed page without $PubDate as yyyy-MM-dd is left out of the feed.
+				DateTime date;
+				if (!DateTime.TryParseExact(pubDate, "yyyy-MM-dd", null, System.Globalization.DateTimeStyles.None, out date))
+				{
+					continue;
+				}
+				item.PublishDate = new DateTimeOffset(date);
 				item.LastUpdatedTime = item.PublishDate;
 				// Update Feed Time based on Newest Item
 				if (feed.LastUpdatedTime.CompareTo(item.LastUpdatedTime) < 0)

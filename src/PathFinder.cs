@@ -37,7 +37,7 @@ namespace IntraWeb.IWP
 			// e.g. "docs" becomes ...\docs\index.html.
 			if (Directory.Exists(res))
 			{
-				res += Path.DirectorySeparatorChar;
+				res = EnsureTrail(res);
 			}
 			if (res.EndsWith(Path.DirectorySeparatorChar.ToString()))
 			{
@@ -50,7 +50,7 @@ namespace IntraWeb.IWP
 		{
 			var root = new Uri(aRoot);
 			var other = new Uri(aOther);
-			return other.MakeRelativeUri(root).ToString();
+			return root.MakeRelativeUri(other).ToString();
 		}
 
 		/// <summary>
@@ -106,6 +106,7 @@ namespace IntraWeb.IWP
 			if (reg != null)
 			{
 				result = reg.GetValue("Content Type") as string;
+				reg.Close();
 			}
 			return result ?? "application/octet-stream";
 		}

@@ -111,7 +111,7 @@ namespace IntraWeb.IWP
               feed.WriteRSS(aURL, sw);
           }
           s.Position = 0;
-          return new FileStreamResult(s, "application/rss+xml");
+          return new FileStreamResult(s, aAtom ? "application/atom+xml" : "application/rss+xml");
         }
       }
       return null;

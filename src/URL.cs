@@ -51,7 +51,7 @@ namespace IntraWeb.IWP
 
       mPath = System.IO.Path.GetDirectoryName(aPathName);
       // Every URL must stay inside the root folder. Any other path throws.
-      if (!mPath.StartsWith(aPathRoot, StringComparison.InvariantCultureIgnoreCase))
+      if (!PathFinder.PathIsBelow(aPathRoot, mPath))
         throw new Exception("Root violation");
 
       mFileName = System.IO.Path.GetFileName(aPathName).ToLower();

@@ -12,7 +12,8 @@ namespace IntraWeb.IWP.Tests
             using (var site = new TestSite())
             {
                 site.WriteDir("news", "<Feed><Title>News feed</Title></Feed>")
-                    .WritePage("news/index.html", "News", "", "<p>All the news.</p>");
+                    .WritePage("news/index.html", "News", "", "<p>All the news.</p>")
+                    .WritePage("news/undated.html", "Undated", "", "<p>Text.</p>");
                 string[] titles = { "One", "Two", "Three" };
                 for (int i = 0; i < 3; i++)
                 {

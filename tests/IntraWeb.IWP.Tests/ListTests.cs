@@ -36,7 +36,7 @@ namespace IntraWeb.IWP.Tests
                 Assert.Contains("[<a href=\"#\">Three</a>,<a href=\"#\">Two</a><p align=center><a href=\"?StartAt=0\">&lt;-- Previous</a>"
                     + "&nbsp;&nbsp;&nbsp;<a href=\"?StartAt=3\">Next --&gt;</a></p>\n]", site.Get("~/news/index.html", "StartAt=1"));
                 Assert.Contains("[<a href=\"#\">Two</a>,<a href=\"#\">One</a><p align=center><a href=\"?StartAt=0\">&lt;-- Previous</a></p>\n]",
-                    site.Get("~/news/index.html", "StartAt=2"));
+                    site.Get("~/news/", "StartAt=2"));
             }
         }
 
@@ -48,9 +48,11 @@ namespace IntraWeb.IWP.Tests
                 site.WritePage("index.html", "Home", "", "")
                     .WritePage("a/index.html", "Alpha", "", "")
                     .WritePage("a/b/index.html", "Beta", "", "")
-                    .WritePage("a/b/page.html", "Page", "", "[{%nav.crumbs%}]");
+                    .WritePage("a/b/page.html", "Page", "", "[{%nav.crumbs%}]")
+                    .WritePage("a/c/d/page.html", "Page", "", "[{%nav.crumbs%}]");
                 Assert.Contains("[<a href=\"!/index.html\">Home</a> » <a href=\"!/a/index.html\">Alpha</a> » <a href=\"!/a/b/index.html\">Beta</a>]",
                     site.Get("~/a/b/page.html"));
+                Assert.Contains("[<a href=\"!/index.html\">Home</a> » <a href=\"!/a/index.html\">Alpha</a>]", site.Get("~/a/c/d/page.html"));
             }
         }
     }

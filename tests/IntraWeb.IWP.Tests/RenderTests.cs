@@ -51,6 +51,7 @@ namespace IntraWeb.IWP.Tests
                 var file = (FilePathResult)site.Render("~/style.css");
                 Assert.Equal(Path.Combine(site.Root, "style.css"), file.FileName);
                 Assert.Equal("application/octet-stream", file.ContentType);
+                Assert.IsType<FilePathResult>(new Session(site.Root + Path.DirectorySeparatorChar).Render(new TestRequest("~/style.css", "")));
                 Assert.EndsWith("/news/a.html", ((RedirectResult)site.Render("~/news/!/news/a.html")).Url);
                 Assert.Null(site.Render("~/missing.html"));
             }
