@@ -25,8 +25,8 @@ namespace IntraWeb.IWP.Tags
     public static Dictionary<string, Type> ShortcutStrings;
     public static Dictionary<Type, string> ShortcutTypes;
     public const string TagNS = "IntraWeb.IWP.Tags.";
-    protected Document c;
-    public Document Doc { get { return c; } }
+    protected Document mOwnerDoc;
+    public Document Doc { get { return mOwnerDoc; } }
 
     /// <summary>
     /// Prefix and Suffix wrap the tag's output. Both are stored with &amp;lt; and &amp;gt; turned
@@ -158,7 +158,7 @@ namespace IntraWeb.IWP.Tags
       {
         // The owning document is set here rather than in a constructor, so subclasses never see it
         // during construction.
-        r.c = aDoc;
+        r.mOwnerDoc = aDoc;
       }
       return r;
     }
@@ -447,8 +447,8 @@ namespace IntraWeb.IWP.Tags.Enum
       if (!String.IsNullOrWhiteSpace(MaxCount) && int.TryParse(Doc.ProcessTags(MaxCount), out maxcount))
         mDocList.MaxCount = maxcount;
 
-      URL doc = Doc.URL;
-      List<string> r = mDocList.GetItems(doc.PathRoot, doc.PathName, doc.Path, s);
+      URL url = Doc.URL;
+      List<string> r = mDocList.GetItems(url.PathRoot, url.PathName, url.Path, s);
 
       WriteItems(aWriter, r);
       WriteFooter(aWriter);
