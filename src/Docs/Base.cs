@@ -137,7 +137,7 @@ namespace IntraWeb.IWP.Docs
             get { return mHead; }
         }
 
-        public HTML(string aPathRooot, string aBasePN) : base(aPathRooot, aBasePN)
+        public HTML(string aPathRoot, string aBasePN) : base(aPathRoot, aBasePN)
         {
             mHtmlPN = BasePN + ".html";
         }
@@ -187,7 +187,7 @@ namespace IntraWeb.IWP.Docs
         protected string mIwpPN;
         protected StringBuilder mBody = new StringBuilder();
 
-        public IWP(string aPathRooot, string aBasePN) : base(aPathRooot, aBasePN)
+        public IWP(string aPathRoot, string aBasePN) : base(aPathRoot, aBasePN)
         {
             // The "#" suffix keeps the source file from clashing with the served name.
             mIwpPN = BasePN + "#.iwp";
@@ -289,7 +289,7 @@ namespace IntraWeb.IWP.Docs
         protected XmlData mXmlData;
         protected StringBuilder mBody = new StringBuilder();
 
-        public XML(string aPathRooot, string aBasePN) : base(aPathRooot, aBasePN)
+        public XML(string aPathRoot, string aBasePN) : base(aPathRoot, aBasePN)
         {
             mXmlPN = BasePN + "#.xml";
         }
