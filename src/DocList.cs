@@ -291,7 +291,7 @@ namespace IntraWeb.IWP
 				{
 					sortOrder = "asc";
 				}
-				else if (Method == "crumbs")
+				else if (method == "crumb")
 				{ // for breadcrumbs, do not sort
 					sortOrder = "none";
 				}
