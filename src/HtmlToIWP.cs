@@ -27,7 +27,7 @@ namespace IntraWeb.IWP
 		protected string ContentToString(string aText)
 		{
 			// This removes whitespace from front and end of string
-			return aText.ToString().Trim();
+			return aText.Trim();
 		}
 		
 		protected void AddContent()
